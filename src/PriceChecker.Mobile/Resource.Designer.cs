@@ -1,0 +1,8 @@
+using _Microsoft.Android.Resource.Designer;
+
+namespace PriceChecker.Mobile
+{
+    public partial class Resource : ResourceConstant
+    {
+    }
+}
