@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: a device with a browser and no other app, printing what a user sees.
+// Stand-in for Mono.Android: a device with only a browser.
 using _Microsoft.Android.Resource.Designer;
 using Android.Content;
 using Android.Content.PM;
@@ -138,7 +138,7 @@ namespace Android.Webkit
 {
     public enum MixedContentHandling
     {
-        AlwaysAllow
+        NeverAllow
     }
 
     public class WebSettings
@@ -216,11 +216,15 @@ namespace Android.Webkit
     {
         private readonly string[] _resources;
 
-        public PermissionRequest(params string[] resources) => _resources = resources;
+        public PermissionRequest(string origin, params string[] resources) => (Origin, _resources) = (Net.Uri.Parse(origin), resources);
+
+        public Net.Uri? Origin { get; }
 
         public string[] GetResources() => _resources;
 
         public void Grant(string[] resources) => Console.WriteLine($"[page] may use {string.Join(", ", resources)}");
+
+        public void Deny() { }
     }
 }
 

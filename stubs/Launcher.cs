@@ -1,4 +1,4 @@
-// Stand-in for Android's launcher and the stand-in build's entry point.
+// Stand-in for Android's launcher.
 using System.Reflection;
 
 namespace Android.App;

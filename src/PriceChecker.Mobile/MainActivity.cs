@@ -59,7 +59,7 @@ public class MainActivity : Activity
         settings.JavaScriptEnabled = true;
         settings.DomStorageEnabled = true;
         settings.DatabaseEnabled = true;
-        settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
+        settings.MixedContentMode = MixedContentHandling.NeverAllow;
         settings.MediaPlaybackRequiresUserGesture = false;
         settings.AllowFileAccess = true;
         settings.AllowContentAccess = true;
@@ -160,8 +160,9 @@ public class MainActivity : Activity
 
         public override void OnPermissionRequest(PermissionRequest? request)
         {
-            if (request is null)
+            if (request is null || request.Origin?.Host != new Uri(AppConfig.SiteUrl).Host)
             {
+                request?.Deny();
                 return;
             }
 

@@ -47,9 +47,13 @@ public class AppTests
     }
 
     [Fact]
-    public void ThePagesCameraRequestIsGranted()
+    public void OnlyThePagesCameraRequestIsGranted()
     {
-        _webView.WebChromeClient.OnPermissionRequest(new PermissionRequest("android.webkit.resource.VIDEO_CAPTURE"));
+        foreach (var origin in new[] { "https://shop.example/", "https://ads.example/" })
+        {
+            _webView.WebChromeClient.OnPermissionRequest(new PermissionRequest(origin, "android.webkit.resource.VIDEO_CAPTURE"));
+        }
+
         Assert.Equal("[page] may use android.webkit.resource.VIDEO_CAPTURE\n", _output.ToString());
     }
 
