@@ -110,7 +110,7 @@ namespace Android.OS
 
     public class Message
     {
-        public object? Obj { get; set; }
+        public object? Obj;
 
         public void SendToTarget() { }
     }
@@ -186,7 +186,7 @@ namespace Android.Webkit
 
         public class WebViewTransport
         {
-            public WebView? WebView { get; set; }
+            public WebView? WebView;
         }
     }
 
@@ -235,15 +235,11 @@ namespace Android.Widget
         Short
     }
 
-    public class Toast
+    public class Toast(string text)
     {
-        private readonly string _text;
-
-        private Toast(string text) => _text = text;
-
         public static Toast MakeText(Context? context, int resId, ToastLength duration) =>
             new(App.Activity.ResourceName(typeof(ResourceConstant.String), resId));
 
-        public void Show() => Console.WriteLine($"[toast] {_text}");
+        public void Show() => Console.WriteLine($"[toast] {text}");
     }
 }
