@@ -100,11 +100,16 @@ namespace Android.OS
 {
     public class Bundle;
 
+    public enum BuildVersionCodes
+    {
+        M = 23
+    }
+
     public static class Build
     {
         public static class VERSION
         {
-            public static int SdkInt => 34;
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.M;
         }
     }
 

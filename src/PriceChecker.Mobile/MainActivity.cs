@@ -72,7 +72,7 @@ public class MainActivity : Activity
 
     private void EnsureCameraPermission()
     {
-        if ((int)Build.VERSION.SdkInt < 23)
+        if (Build.VERSION.SdkInt < BuildVersionCodes.M)
         {
             return;
         }
